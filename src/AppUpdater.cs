@@ -272,7 +272,7 @@ namespace Sytatix
             }
             serverChromeLastModified = DateTime.Parse(res);
             DateTime localChromeLastModified = new FileInfo(chromeMarker).LastWriteTime;
-            TimeSpan d = localChromeLastModified.Subtract(serverChromeLastModified);
+            TimeSpan d = serverChromeLastModified.Subtract(localChromeLastModified);
             double secondDifs = d.TotalMilliseconds;
 
             Logger.Info(String.Format("               Chrome Dir ({0}): {1}", chromeRootExists ? "exists" : "!EXIST", chromeDir));
