@@ -12,13 +12,15 @@ namespace Sytatix
         protected Label WorkerLabel;
 
         /**
-         * The updaters run on the splash's worker thread, so the label's text is set on the label's own thread.
+         * The updaters run on the splash's worker thread, so the label's text is set on the thread of the
+         * label's form: a hidden label may have no window of its own yet.
          */
         protected void UpdateProgressLabel(string text)
         {
-            if (WorkerLabel.InvokeRequired)
+            Control owner = WorkerLabel.TopLevelControl ?? WorkerLabel;
+            if (owner.InvokeRequired)
             {
-                WorkerLabel.Invoke(new MethodInvoker(() => WorkerLabel.Text = text));
+                owner.Invoke(new MethodInvoker(() => WorkerLabel.Text = text));
             }
             else
             {
