@@ -14,12 +14,12 @@ namespace Sytatix.Tests
     // reaches it as a proxy; the fixed production server is pointed at it by a WebRequest prefix.
     public class UpdaterTests : IDisposable
     {
-        readonly LauncherServer server = new LauncherServer();
         readonly string home = Stands.NewFolder();
         readonly BackgroundWorker worker = new BackgroundWorker { WorkerReportsProgress = true };
         readonly Label label = new Label();
         readonly List<int> progress = new List<int>();
         readonly List<string> status = new List<string>();
+        readonly LauncherServer server = new LauncherServer();
         readonly DateTime serverDate = DateTime.UtcNow.Date.AddHours(DateTime.UtcNow.Hour - 1);
 
         public UpdaterTests()
