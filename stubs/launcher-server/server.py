@@ -32,10 +32,11 @@ class Handler(BaseHTTPRequestHandler):
         url = urlsplit(self.path)
         app = parse_qs(url.query).get("app", [""])[0]
         app_dir = os.path.join(self.server.folder, os.path.basename(app))
+        app_file = os.path.join(app_dir, os.path.basename(url.path))
         if url.path.endswith("/appman") and app and os.path.isdir(app_dir):
             self.send(manifest(app_dir).encode("utf-8"), "text/plain", send_body)
-        elif "/appdl/" in url.path and app and os.path.isfile(os.path.join(app_dir, os.path.basename(url.path))):
-            with open(os.path.join(app_dir, os.path.basename(url.path)), "rb") as f:
+        elif "/appdl/" in url.path and app and os.path.isfile(app_file):
+            with open(app_file, "rb") as f:
                 self.send(f.read(), "application/octet-stream", send_body)
         elif url.path.endswith("/updoxapi/Core.Ping") and self.command == "POST":
             self.send(b"OK", "text/plain", send_body)
