@@ -16,7 +16,7 @@ namespace Sytatix
     {
         private static readonly ILog Logger = LogManager.GetLogger(typeof (AppUpdater));
 
-        private const string s3Url = "http://chromium-downloads.example/chrome-win32.zip";
+        private const string s3Url = "https://chromium-downloads.example/chrome-win32.zip";
 
         private static string SYTATIX_SERVER_ROOT;
         private static string SYTATIX_DIR;
@@ -26,6 +26,7 @@ namespace Sytatix
         private Dictionary<string, string> manifestProperties;
         private DateTime serverChromeLastModified;
         private static bool downloadComplete;
+        private static Exception downloadError;
 
         public AppUpdater(BackgroundWorker bw, Label l, String server = "https://launcher-server.example/service/")
         {
@@ -348,6 +349,7 @@ namespace Sytatix
 
             // Download the file
             downloadComplete = false;
+            downloadError = null;
             using (WebClient webClient = new WebClient())
             {
                 Uri chromeUrl = new Uri(s3Url);
@@ -361,6 +363,10 @@ namespace Sytatix
             {
                 Logger.Info("               Waiting for Chrome download to finish...");
                 System.Threading.Thread.Sleep(5000);
+            }
+            if (downloadError != null)
+            {
+                throw downloadError;
             }
 
             ZipFile zFile = new ZipFile(tmpChromeZipFile);
@@ -483,15 +489,13 @@ namespace Sytatix
         void OnDownloadComplete(object sender, AsyncCompletedEventArgs e)
         {
             Logger.Info("      Chrome download complete");
+            // This runs on a thread-pool thread, so an error is thrown on the updater's thread that waits for it.
+            downloadError = e.Error;
             downloadComplete = true;
             // Unhook events
             WebClient localSender = (WebClient) sender;
             localSender.DownloadProgressChanged -= OnDownloadProgressChanged;
             localSender.DownloadFileCompleted -= OnDownloadComplete;
-            if (e.Error != null)
-            {
-                throw e.Error;
-            }
             if (e.Cancelled)
             {
                 // Close the app
@@ -520,6 +524,7 @@ namespace Sytatix
             catch (Exception e)
             {
                 Logger.Error("Error downloading file " + fileName, e);
+                throw;
             }
         }
 

@@ -25,7 +25,7 @@ namespace Sytatix
         private static string _brand;
         private static string _serverUrl;
         private static string _classPath = "";
-        private static int SERVER_CHOICE;
+        private static int SERVER_CHOICE = QA;
         private static bool RUN_UPDATE = true;
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Sytatix
             _splashHandler = this; // create a form member for closing
             InitializeComponent();
             // This must follow InitializeComponent because it sets controls. With no stored
-            // button, SERVER_CHOICE stays 0 and Go_Click takes the production branch.
+            // button, SERVER_CHOICE stays QA, the button that the designer shows selected.
             LoadSelectionFromRegistry();
         }
 
@@ -98,9 +98,9 @@ namespace Sytatix
                 Logger.Info("           App directory: "+appDir);
 
                 Logger.Info("         Clssspath files: ");
-                // appDir must exist, or GetFiles throws on the worker thread and CloseSplash below
-                // is never reached.
-                DirectoryInfo d = new DirectoryInfo(appDir);
+                // appDir is created when missing, or GetFiles would throw on the worker thread and
+                // CloseSplash below would never be reached.
+                DirectoryInfo d = Directory.CreateDirectory(appDir);
                 foreach (FileInfo file in d.GetFiles())
                 {
                     Logger.Info("                     " + file);
@@ -318,7 +318,8 @@ namespace Sytatix
                 // Reads and writes must use the same 32-bit registry view, or saved values would
                 // not be found on load.
                 using (var baseKey = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, RegistryView.Registry32))
-                using (var swKey   = baseKey.OpenSubKey("Software", true).CreateSubKey("Sytatix"))
+                using (var softwareKey = baseKey.OpenSubKey("Software", true))
+                using (var swKey   = softwareKey.CreateSubKey("Sytatix"))
                 {
                     if (swKey != null) swKey.SetValue(regKey, value);
                 }

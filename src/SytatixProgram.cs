@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Windows.Forms;
 using log4net;
 using log4net.Config;
@@ -81,7 +83,7 @@ namespace Sytatix
             Logger.Info("***UNKOWN ERROR***");
             Logger.Error(message, e);
             Logger.Info("");
-            Environment.Exit(0);
+            Environment.Exit(ReturnCodes.Unknown);
         }
         #endregion
         
@@ -117,14 +119,14 @@ namespace Sytatix
                 throw new CLIException(ReturnCodes.NoJavaFound);
             }
             Logger.Info("   102: Cheking Java version key");
-            var versions = javaKey.GetSubKeyNames().OrderByDescending(x => x);
+            var versions = javaKey.GetSubKeyNames().OrderByDescending(x => x, Comparer<string>.Create(CompareJavaVersions));
             if (!versions.Any()) {
                 throw new CLIException(ReturnCodes.NoJavaVersionFound);
             }
             string firstVer = versions.First();
 
             Logger.Info("   103: Checking Java version. Latest: " + firstVer + " Required: " + REQUIRED_JAVA_VERSION);
-            if (string.CompareOrdinal(firstVer, REQUIRED_JAVA_VERSION) < 0) {
+            if (CompareJavaVersions(firstVer, REQUIRED_JAVA_VERSION) < 0) {
                 throw new CLIException(ReturnCodes.JavaOutOfDate);
             }
             Logger.Info("   104: Cheking Java key");
@@ -151,6 +153,18 @@ namespace Sytatix
             return oldJavaExecutable;
         }
 
+        // Compares version keys such as 1.6.0_24 number by number, so that 1.6.0_3 is older than 1.6.0_24.
+        static int CompareJavaVersions(string a, string b)
+        {
+            long[] x = Regex.Matches(a, "\\d+").Cast<Match>().Select(m => long.Parse(m.Value)).ToArray();
+            long[] y = Regex.Matches(b, "\\d+").Cast<Match>().Select(m => long.Parse(m.Value)).ToArray();
+            for (int i = 0; i < Math.Min(x.Length, y.Length); i++)
+            {
+                if (x[i] != y[i]) return x[i].CompareTo(y[i]);
+            }
+            return x.Length.CompareTo(y.Length);
+        }
+
         static string GetJavaOpts() {
 
             Logger.Info("   301: Getting Java opts");
@@ -163,22 +177,24 @@ namespace Sytatix
                 {
                     string fullOptsName = Path.Combine(userpath, "opts");
 
-                    FileStream optsFileStream = new FileStream(fullOptsName, FileMode.Open);
-                    if (File.Exists(fullOptsName) && optsFileStream.CanRead)
+                    using (FileStream optsFileStream = new FileStream(fullOptsName, FileMode.Open))
                     {
-                        byte[] bytes = new byte[new FileInfo(fullOptsName).Length];
-                        optsFileStream.Read(bytes, 0, bytes.Length);
-
-                        string[] optsArray = Encoding.UTF8.GetString(bytes).Split(',');
-                        foreach (string option in optsArray)
+                        if (File.Exists(fullOptsName) && optsFileStream.CanRead)
                         {
-                            jopts += " " + option.Replace("\n", "").Replace("\r", "").Trim();
+                            byte[] bytes = new byte[new FileInfo(fullOptsName).Length];
+                            optsFileStream.Read(bytes, 0, bytes.Length);
+
+                            string[] optsArray = Encoding.UTF8.GetString(bytes).Split(',');
+                            foreach (string option in optsArray)
+                            {
+                                jopts += " " + option.Replace("\n", "").Replace("\r", "").Trim();
+                            }
+                            Logger.Info("   302: Java opts: " + jopts);
                         }
-                        Logger.Info("   302: Java opts: " + jopts);
-                    }
-                    else
-                    {
-                        Logger.Info("   302: Java opts does not exist: " + fullOptsName);
+                        else
+                        {
+                            Logger.Info("   302: Java opts does not exist: " + fullOptsName);
+                        }
                     }
                 }
                 catch (Exception)
@@ -247,7 +263,7 @@ namespace Sytatix
                 error = true;
             }
 
-            if (error)
+            if (error || value.Length == 0)
             {
                     if (required)
                     {

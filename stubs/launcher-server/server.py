@@ -1,16 +1,18 @@
 #!/usr/bin/env python3
 """Stand-in for the launcher server and for the host of the Chrome framework zip.
 
-Usage: server.py PORT FOLDER. Listens on 127.0.0.1:PORT and serves FOLDER, whatever path prefix comes first:
+Usage: server.py PORT FOLDER [CERT KEY]. Listens on 127.0.0.1:PORT and serves FOLDER, whatever path prefix comes first:
   .../appman?app=NAME        (GET, HEAD, POST) a manifest of the files in FOLDER/NAME/
   .../appdl/FILE?app=NAME    the bytes of FOLDER/NAME/FILE
   .../updoxapi/Core.Ping     (POST) success
   /chrome-win32.zip          on any host, also as an absolute-URI proxy request: a zip of FOLDER/chrome-win32/
-Anything else answers 404.
+Anything else answers 404. With CERT and KEY (PEM files, see make-tls), a CONNECT, which a client sends to its
+proxy for an https URL, is answered with TLS under that certificate and the request inside it as above.
 """
 import email.utils
 import io
 import os
+import ssl
 import sys
 import zipfile
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
@@ -20,6 +22,13 @@ from urllib.parse import parse_qs, urlsplit
 class Handler(BaseHTTPRequestHandler):
     def do_GET(self):
         self.answer(send_body=True)
+
+    def do_CONNECT(self):
+        self.send_response(200)
+        self.end_headers()
+        self.request = self.server.tls.wrap_socket(self.connection, server_side=True)
+        self.setup()
+        self.handle()
 
     def do_HEAD(self):
         self.answer(send_body=False)
@@ -86,4 +95,7 @@ def chrome_zip(folder):
 if __name__ == "__main__":
     server = ThreadingHTTPServer(("127.0.0.1", int(sys.argv[1])), Handler)
     server.folder = os.path.abspath(sys.argv[2])
+    if len(sys.argv) > 4:
+        server.tls = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+        server.tls.load_cert_chain(sys.argv[3], sys.argv[4])
     server.serve_forever()

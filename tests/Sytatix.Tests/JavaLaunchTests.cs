@@ -39,7 +39,7 @@ namespace Sytatix.Tests
             Assert.Equal(message, e.ThisMessage);
         }
 
-        // Each missing piece in turn, then the newest Java started with the opts first.
+        // Each missing piece in turn, then the newest Java (by number: 1.6.0_3 is older than 1.6.0_24) started with the opts first.
         [Fact]
         public void JavaIsFoundAndStartedOrEachMissingPieceFailsWithItsCode()
         {
@@ -48,9 +48,12 @@ namespace Sytatix.Tests
             AssertFails(ReturnCodes.NoJavaVersionFound, "could not find Java version", () => Call("FindJava"));
             Stands.WriteRegistryKey(registry, Jre + @"\1.6.0_23", "JavaHome", Path.Combine(Stands.Stubs, "jre"));
             AssertFails(ReturnCodes.JavaOutOfDate, "invalid Java version", () => Call("FindJava"));
+            Stands.WriteRegistryKey(registry, Jre + @"\1.6.0_3", "JavaHome", Path.Combine(Stands.Stubs, "jre"));
+            AssertFails(ReturnCodes.JavaOutOfDate, "invalid Java version", () => Call("FindJava"));
             Stands.WriteRegistryKey(registry, Jre + @"\1.6.0_24", "JavaHome", home);
             AssertFails(ReturnCodes.NoJavaExecutable, "unable to find Java executable", () => Call("FindJava"));
             Stands.WriteRegistryKey(registry, Jre + @"\1.8.0_291", "JavaHome", Path.Combine(Stands.Stubs, "jre"));
+            Stands.WriteRegistryKey(registry, Jre + @"\1.8.0_45", "JavaHome", home);
             string java = (string) Call("FindJava");
             Assert.Equal(Path.Combine(Stands.Stubs, "jre", "bin", "java.exe"), java);
 

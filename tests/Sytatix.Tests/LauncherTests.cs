@@ -57,9 +57,10 @@ namespace Sytatix.Tests
             Assert.Contains("Unable to launch Sytatix: missing registry value, please re-install. (303)", Log);
         }
 
-        // The development splash by keyboard: Dev, the server, Update, GO. The first GO finds no server
-        // and stays; once the server is up the launcher updates from it and starts Java. The next start
-        // restores the choice; with Update cleared it builds the classpath from the app folder.
+        // The development splash: GO with no stored choice asks QA, which the splash shows selected. Then
+        // Dev, the server, Update, GO. That GO finds no server and stays; once the server is up the
+        // launcher updates from it and starts Java. The next start restores the choice; with Update cleared it
+        // builds the classpath from the app folder, and with no app folder it shows error 302.
         [Fact]
         public void DevelopmentStartUpdatesFromTheChosenServerAndLaunches()
         {
@@ -75,7 +76,9 @@ namespace Sytatix.Tests
                 try
                 {
                     Stands.Xdotool("windowfocus " + Stands.WaitForWindow("Updater"));
-                    Stands.Xdotool("key Tab Tab space Tab");
+                    Stands.Xdotool("key Tab Tab Tab space sleep 2");
+                    Assert.Contains("Using server URL: https://qa.updates.example/udb/", Log);
+                    Stands.Xdotool("key shift+Tab space Tab");
                     Stands.Xdotool("type --delay 10 " + url);
                     Stands.Xdotool("key Tab space Tab space sleep 3");
                     Assert.Contains("...failed to connect", Log);
@@ -120,6 +123,15 @@ namespace Sytatix.Tests
             string[] args = File.ReadAllText(recorded).Trim().Split(' ');
             Assert.Equal(new[] { Path.Combine(app, "a.jar"), Path.Combine(app, "b.jar") }, args[1].Split(Path.PathSeparator).OrderBy(f => f));
             Assert.Equal(url, args[4]);
+
+            Directory.Delete(app, true);
+            using (LauncherServer server = new LauncherServer(port))
+            using (Process launcher = Stands.StartLauncher(registry, home, "http://127.0.0.1:" + port, "-dev"))
+            {
+                Stands.Xdotool("windowfocus " + Stands.WaitForWindow("Updater"));
+                Stands.Xdotool("key Tab Tab Tab Tab Tab space");
+                Assert.Equal(302 & 0xFF, DismissErrorBox(launcher));
+            }
         }
     }
 }

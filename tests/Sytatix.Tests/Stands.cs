@@ -15,6 +15,8 @@ namespace Sytatix.Tests
     {
         public static readonly string Stubs = FindStubs();
         public static readonly string LauncherExe = typeof(SytatixProgram).Assembly.Location;
+        // The certificate of the Chrome zip host that the server stand-in answers CONNECT with (stubs/launcher-server/make-tls).
+        public static readonly string Tls = MakeTls();
 
         static string FindStubs()
         {
@@ -24,6 +26,16 @@ namespace Sytatix.Tests
                 dir = Path.GetDirectoryName(dir);
             }
             return Path.Combine(dir, "stubs");
+        }
+
+        static string MakeTls()
+        {
+            string dir = Path.Combine(NewFolder(), "tls");
+            using (Process p = Process.Start(new ProcessStartInfo(Path.Combine(Stubs, "launcher-server", "make-tls"), "\"" + dir + "\"") { UseShellExecute = false }))
+            {
+                p.WaitForExit();
+            }
+            return dir;
         }
 
         // Lower-case, as the launcher lower-cases the path of its Chrome folder.
@@ -64,7 +76,7 @@ namespace Sytatix.Tests
             File.WriteAllText(Path.Combine(dir, "values.xml"), "<values>" + values + "</values>");
         }
 
-        // Sytatix.exe under mono, its HKLM in registry, USERPROFILE and HOME (so HKCU too) in home.
+        // Sytatix.exe under mono, its HKLM in registry, USERPROFILE and HOME (so HKCU too) in home, trusting Tls.
         public static Process StartLauncher(string registry, string home, string proxy, params string[] args)
         {
             ProcessStartInfo info = new ProcessStartInfo("mono", "\"" + LauncherExe + "\" " + string.Join(" ", args)) { UseShellExecute = false };
@@ -72,6 +84,7 @@ namespace Sytatix.Tests
             info.EnvironmentVariables["USERPROFILE"] = home;
             info.EnvironmentVariables["HOME"] = home;
             info.EnvironmentVariables["http_proxy"] = proxy;
+            info.EnvironmentVariables["XDG_CONFIG_HOME"] = Path.Combine(Tls, "config");
             info.EnvironmentVariables.Remove("https_proxy");
             return Process.Start(info);
         }
@@ -110,7 +123,8 @@ namespace Sytatix.Tests
         public LauncherServer(int port = 0)
         {
             Port = port == 0 ? Stands.FreePort() : port;
-            ProcessStartInfo info = new ProcessStartInfo("python3", "\"" + Path.Combine(Stands.Stubs, "launcher-server", "server.py") + "\" " + Port + " \"" + Folder + "\"")
+            ProcessStartInfo info = new ProcessStartInfo("python3", "\"" + Path.Combine(Stands.Stubs, "launcher-server", "server.py") + "\" " + Port + " \"" + Folder + "\" \""
+                + Path.Combine(Stands.Tls, "cert.pem") + "\" \"" + Path.Combine(Stands.Tls, "key.pem") + "\"")
             {
                 UseShellExecute = false,
                 RedirectStandardError = true

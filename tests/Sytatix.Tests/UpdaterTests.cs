@@ -10,8 +10,8 @@ using Xunit;
 
 namespace Sytatix.Tests
 {
-    // The updaters in the test process, against the launcher server stand-in. The fixed Chrome zip URL
-    // reaches it as a proxy; the fixed production server is pointed at it by a WebRequest prefix.
+    // The updaters in the test process, against the launcher server stand-in. The fixed https hosts, the
+    // production server and the Chrome zip's, are pointed at it by WebRequest prefixes.
     public class UpdaterTests : IDisposable
     {
         readonly string home = Stands.NewFolder();
@@ -25,8 +25,7 @@ namespace Sytatix.Tests
         public UpdaterTests()
         {
             Environment.SetEnvironmentVariable("USERPROFILE", home);
-            WebRequest.DefaultWebProxy = new WebProxy("http://127.0.0.1:" + server.Port);
-            ProductionServer.Port = server.Port;
+            FixedServers.Port = FixedServers.ChromePort = server.Port;
             worker.ProgressChanged += (sender, e) => { lock (progress) progress.Add(e.ProgressPercentage); };
             label.TextChanged += (sender, e) => { lock (status) status.Add(label.Text); };
         }
@@ -36,19 +35,50 @@ namespace Sytatix.Tests
             server.Dispose();
         }
 
-        class ProductionServer : IWebRequestCreate
+        class FixedServers : IWebRequestCreate
         {
             public static int Port;
+            public static int ChromePort;
 
-            static ProductionServer()
+            static FixedServers()
             {
-                WebRequest.RegisterPrefix("https://launcher-server.example/", new ProductionServer());
+                WebRequest.RegisterPrefix("https://launcher-server.example/", new FixedServers());
+                WebRequest.RegisterPrefix("https://chromium-downloads.example/", new FixedServers());
             }
 
             public WebRequest Create(Uri uri)
             {
-                return WebRequest.Create("http://127.0.0.1:" + Port + uri.PathAndQuery);
+                return WebRequest.Create("http://127.0.0.1:" + (uri.Host == "chromium-downloads.example" ? ChromePort : Port) + uri.PathAndQuery);
             }
+        }
+
+        // A host that answers HEAD with a date, a manifest with one jar, and any download with a server error.
+        static HttpListener FailingHost(int port)
+        {
+            HttpListener listener = new HttpListener();
+            listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            listener.Start();
+            new Thread(() =>
+            {
+                try
+                {
+                    while (true)
+                    {
+                        HttpListenerContext context = listener.GetContext();
+                        bool manifest = context.Request.Url.AbsolutePath.EndsWith("/appman");
+                        context.Response.StatusCode = context.Request.HttpMethod == "HEAD" || manifest ? 200 : 500;
+                        context.Response.Headers["Last-Modified"] = DateTime.UtcNow.ToString("R");
+                        byte[] body = System.Text.Encoding.UTF8.GetBytes(manifest ? "jars=a.jar\nSIZEOF.a.jar=1\nDATEOF.a.jar=0\n" : "");
+                        context.Response.OutputStream.Write(body, 0, body.Length);
+                        context.Response.Close();
+                    }
+                }
+                catch (Exception)
+                {
+                    // closed
+                }
+            }) { IsBackground = true }.Start();
+            return listener;
         }
 
         // As on the splash's worker thread: with no synchronization context, so that the Chrome
@@ -91,7 +121,7 @@ namespace Sytatix.Tests
 
         int ChromeDownloads
         {
-            get { lock (server.Requests) return server.Requests.FindAll(r => r.Contains("GET http://chromium-downloads.example/chrome-win32.zip")).Count; }
+            get { lock (server.Requests) return server.Requests.FindAll(r => r.Contains("GET /chrome-win32.zip")).Count; }
         }
 
         // The production splash's worker, started as its Load starts it (Load itself needs the brand image
@@ -167,6 +197,24 @@ namespace Sytatix.Tests
             Assert.True(OnWorkerThread(new AppUpdater(worker, label, server.Url).Run));
             Assert.Equal(2, ChromeDownloads);
             Assert.Equal("new", File.ReadAllText(Path.Combine(chrome, "chrome.exe")));
+        }
+
+        // A jar or the Chrome zip that fails to download fails the update: no classpath then, and no marker,
+        // so the next start tries again.
+        [Fact]
+        public void FailedDownloadsFailTheUpdate()
+        {
+            ServerFile("bonita/a.jar", "a", serverDate);
+            using (HttpListener failing = FailingHost(FixedServers.ChromePort = Stands.FreePort()))
+            {
+                SytatixProgram.SetClassPath(null);
+                Assert.False(OnWorkerThread(new AppUpdater(worker, label, "http://127.0.0.1:" + FixedServers.ChromePort + "/service/").Run));
+                Assert.Null(ClassPath);
+
+                Assert.False(OnWorkerThread(new AppUpdater(worker, label, server.Url).Run));
+                Assert.Equal(AppFile("a.jar"), ClassPath);
+                Assert.False(File.Exists(Path.Combine(home, ".sytatix", ".chrome")));
+            }
         }
 
         [Fact]
