@@ -141,16 +141,16 @@ namespace Sytatix
             }
 
             // eg C:\Program Files\Java\jre6
-            object oldJavaHome = firstKey.GetValue("JavaHome");
-            Logger.Info("   105: Checking for java.exe in " + oldJavaHome);
-            string oldJavaExecutable = Path.Combine(oldJavaHome.ToString(), "bin", "java.exe");
-            if (!File.Exists(oldJavaExecutable)) {
+            object javaHome = firstKey.GetValue("JavaHome");
+            Logger.Info("   105: Checking for java.exe in " + javaHome);
+            string javaExecutable = Path.Combine(javaHome.ToString(), "bin", "java.exe");
+            if (!File.Exists(javaExecutable)) {
                 throw new CLIException(ReturnCodes.NoJavaExecutable);
             }
-            Logger.Info("   106: Found java.exe: " + oldJavaExecutable);
+            Logger.Info("   106: Found java.exe: " + javaExecutable);
             
             Logger.Info("");
-            return oldJavaExecutable;
+            return javaExecutable;
         }
 
         // Compares version keys such as 1.6.0_24 number by number, so that 1.6.0_3 is older than 1.6.0_24.
