@@ -176,7 +176,7 @@ namespace Sytatix
                 Logger.Info("        ...connection found");
                 SytatixProgram.SetServer(_serverUrl);
                 // The choice is remembered only after a successful connection check.
-                SaveSelectionToRegisty();
+                SaveSelectionToRegistry();
                 Go.Visible           = false;
                 statusLabel.Visible  = false;
                 worker.RunWorkerAsync();
@@ -268,7 +268,7 @@ namespace Sytatix
             return LauncherUtils.VerifyConnection(url, "POST");
         }
 
-        private void SaveSelectionToRegisty()
+        private void SaveSelectionToRegistry()
         {
             TrySetRegistryValue("dev_last_button", SERVER_CHOICE.ToString());
             if (SERVER_CHOICE == DEV)
