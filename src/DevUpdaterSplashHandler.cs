@@ -248,13 +248,13 @@ namespace Sytatix
             statusLabel.Update();
 
             string url = _serverUrl + "appman?app=bonita&platform=win";
-            string ohsnap = "No connection to server: "+ _serverUrl;
+            string failureMessage = "No connection to server: "+ _serverUrl;
 
             if (SERVER_CHOICE.Equals(DEV))
             {
                 if (RUN_UPDATE)
                 {
-                    ohsnap = "Cannot update from server: " + _serverUrl;
+                    failureMessage = "Cannot update from server: " + _serverUrl;
                 }else
                 {
                     // Dev without updating needs no updater endpoint, so only reachability of the
@@ -264,7 +264,7 @@ namespace Sytatix
             }
             // The failure message is set before the check. Go_Click hides the label on success, so
             // it is seen only when the check fails.
-            statusLabel.Text = ohsnap;
+            statusLabel.Text = failureMessage;
             return LauncherUtils.VerifyConnection(url, "POST");
         }
 
