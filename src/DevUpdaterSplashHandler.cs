@@ -319,9 +319,9 @@ namespace Sytatix
                 // not be found on load.
                 using (var baseKey = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, RegistryView.Registry32))
                 using (var softwareKey = baseKey.OpenSubKey("Software", true))
-                using (var swKey   = softwareKey.CreateSubKey("Sytatix"))
+                using (var sytatixKey = softwareKey.CreateSubKey("Sytatix"))
                 {
-                    if (swKey != null) swKey.SetValue(regKey, value);
+                    if (sytatixKey != null) sytatixKey.SetValue(regKey, value);
                 }
             }
             catch (System.Exception)
@@ -336,11 +336,11 @@ namespace Sytatix
             try
             {
                 using (var baseKey = RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.CurrentUser, RegistryView.Registry32))
-                using (var swKey = baseKey.OpenSubKey("SOFTWARE\\Sytatix\\"))
+                using (var sytatixKey = baseKey.OpenSubKey("SOFTWARE\\Sytatix\\"))
                 {
                     // A missing value returns "". A non-string value makes the cast throw, which
                     // is logged, and "" is still returned.
-                    if (swKey != null) value = (string)swKey.GetValue(key, "");
+                    if (sytatixKey != null) value = (string)sytatixKey.GetValue(key, "");
                 }
             }
             catch (System.Exception)
