@@ -248,7 +248,7 @@ namespace Sytatix
         bool ChromeNeedsUpdated(string chromeDir, string chromeMarker)
         {
             Logger.Info("      Checking for Chrome updates");
-            bool updateHappened = false;
+            bool needsUpdate = false;
             bool chromeRootExists = Directory.Exists(chromeDir);
             bool chromeVersionFileExists = File.Exists(chromeMarker);
             long markerSize = chromeVersionFileExists ? new FileInfo(chromeMarker).Length : 0;
@@ -274,7 +274,7 @@ namespace Sytatix
             serverChromeLastModified = DateTime.Parse(res);
             DateTime localChromeLastModified = new FileInfo(chromeMarker).LastWriteTime;
             TimeSpan d = serverChromeLastModified.Subtract(localChromeLastModified);
-            double secondDifs = d.TotalMilliseconds;
+            double millisDifference = d.TotalMilliseconds;
 
             Logger.Info(String.Format("               Chrome Dir ({0}): {1}", chromeRootExists ? "exists" : "!EXIST", chromeDir));
             Logger.Info(String.Format("                   Marker ({0}): {1}", chromeVersionFileExists ? "exists" : "!EXIST", chromeMarker));
@@ -285,25 +285,25 @@ namespace Sytatix
             // If the Chrome directory doesn't exist, download and install it
             if (!chromeRootExists)
             {
-                updateHappened = true;                
+                needsUpdate = true;                
                 Logger.Info("      Chrome will update: Chrome directory does not exist");
             }
                 // if the marker doesn't exist, then check for a new version
             else if (!chromeVersionFileExists)
             {
-                updateHappened = true;
+                needsUpdate = true;
                 Logger.Info("      Chrome will update: Chrome marker does not exist");
             }
-            else if (secondDifs > 2000.0)
+            else if (millisDifference > 2000.0)
             {
-                updateHappened = true;
+                needsUpdate = true;
                 Logger.Info(String.Format("      Chrome will update: new version found. Local: {0} Server: {1}"
                     ,(new FileInfo(chromeMarker)).LastWriteTime
                     ,serverChromeLastModified));
             }
             else if (markerSize != 1)
             {
-                updateHappened = true;
+                needsUpdate = true;
                 Logger.Info("      Chrome will update: Chrome marker is the wrong size");
             }
             else
@@ -312,7 +312,7 @@ namespace Sytatix
             }
 
             // Otherwise, the most current version of Chrome is available, so skip updating
-            return updateHappened;
+            return needsUpdate;
         }
 
         bool UpdateChrome(string chromeDir, string chromeMarker)
