@@ -43,25 +43,23 @@ namespace Sytatix {
 
         public static Dictionary<string, object> ToDictionary(string json)
         {
-            var dictionary = Json.Parse(json);
-            return (Dictionary<string, object>)dictionary;
+            return (Dictionary<string, object>)Json.Parse(json);
         }
 
         public static string[] ToArray(string json)
         {
-            var dtary = Json.Parse(json);
-            Dictionary<string, object> d = (Dictionary<string, object>)dtary;
+            Dictionary<string, object> d = (Dictionary<string, object>)Json.Parse(json);
             
             int len = d.Count;
             var ret = new string[len];
             
             for (int x = 0; x < len; x++)
             {
-                var a = string.Format("{0}", x);
+                var key = string.Format("{0}", x);
                 
-                if (d.ContainsKey(a))
+                if (d.ContainsKey(key))
                 {
-                    ret[x] = (string)d[a];
+                    ret[x] = (string)d[key];
                 }
                 else
                 {
